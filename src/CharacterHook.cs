@@ -72,6 +72,7 @@ namespace MoreMountains.CorgiEngine
             // Throws if the prefab has no HookHotpoint in its children.
             g.GetComponentInChildren<HookHotpoint>().Owner = this;
             PlayAbilityStartSfx();
+            StartCoroutine(AbilityCasting());
             SetParticleEffects();
         }
 

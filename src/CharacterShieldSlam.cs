@@ -126,6 +126,7 @@ namespace MoreMountains.CorgiEngine
             CooldownLeft = AbilityCooldown;
             PlayAbilityStartSfx();
             EnableDamageArea();
+            StartCoroutine(AbilityCasting());
             SetParticleEffects();
             UpdateAnimator();
         }
