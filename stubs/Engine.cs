@@ -39,9 +39,12 @@ namespace UnityEngine
 			Time.deltaTime = deltaTime;
 			List<Routine> waiting = _routines.ToList();
 			List<MonoBehaviour> behaviours = Active().SelectMany(o => o._components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
-			foreach (MonoBehaviour behaviour in behaviours.Where(b => _started.Add(b)))
+			foreach (MonoBehaviour behaviour in behaviours)
 			{
-				Call(behaviour, "Start");
+				if (_started.Add(behaviour))
+				{
+					Call(behaviour, "Start");
+				}
 			}
 			foreach (MonoBehaviour behaviour in behaviours)
 			{
