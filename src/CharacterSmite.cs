@@ -95,9 +95,8 @@ namespace MoreMountains.CorgiEngine
             {
                 return;
             }
-            // Ability5 itself is not excluded, so a press mid-smite passes if conviction allows
-            // and the cooldown is zero.
-            if (!AbilityPermitted ||!IsOurStateOkay() || (_movement.CurrentState == CharacterStates.MovementStates.Ability1) || (_movement.CurrentState == CharacterStates.MovementStates.Ability2) || (_movement.CurrentState == CharacterStates.MovementStates.Ability3) || !_chsw.CheckConviction(ConvictionCost) || CooldownLeft > 0)
+            // Ability5 itself is excluded too, so a press mid-smite spends nothing.
+            if (!AbilityPermitted ||!IsOurStateOkay() || (_movement.CurrentState == CharacterStates.MovementStates.Ability1) || (_movement.CurrentState == CharacterStates.MovementStates.Ability2) || (_movement.CurrentState == CharacterStates.MovementStates.Ability3) || (_movement.CurrentState == CharacterStates.MovementStates.Ability5) || !_chsw.CheckConviction(ConvictionCost) || CooldownLeft > 0)
 			{
 				return;
 			}

@@ -91,6 +91,8 @@ public class AbilityTests
 		_scene.Press(_scene.Input.Ability5Button);
 		Assert.Equal(CharacterStates.MovementStates.Ability5, State);
 		Assert.Equal(30f, _scene.Chsw.Conviction);
+		_scene.Press(_scene.Input.Ability5Button);
+		Assert.Equal(30f, _scene.Chsw.Conviction);
 
 		_scene.Player.SendMessage("SmiteApplyEffect");
 		// The enemy enters the area in the first frame; the hit lands half of InitialDelay later.
