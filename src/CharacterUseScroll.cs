@@ -237,7 +237,7 @@ namespace MoreMountains.CorgiEngine
         public virtual GameObject SpawnProjectile(Vector3 spawnPosition, bool triggerObjectActivation = true)
         {
             /// we spawn the projectile and set its position
-            GameObject nextGameObject = (GameObject)Instantiate(LightboltProjectile);
+            GameObject nextGameObject = Instantiate(LightboltProjectile);
             if (nextGameObject == null)
             {
                 return null;
@@ -256,7 +256,7 @@ namespace MoreMountains.CorgiEngine
                 projectile.SetWeapon(_chsw.CurrentWeapon);
                 projectile.SetOwner(gameObject);
             }
-            nextGameObject.gameObject.SetActive(true);
+            nextGameObject.SetActive(true);
 
             if (projectile != null)
             {
